@@ -930,7 +930,7 @@ namespace SyriLio
 		//
 		// find a line from the current pointer
 		//
-		public IntPtr FindLineStartsWith(String line, bool IgnoreCase)
+		public IntPtr FindLineStartsWith(String line, bool IgnoreCase = false)
 		{
 			if (IsUnicodeFile)
 				if (IgnoreCase)
