@@ -122,6 +122,7 @@ namespace SyriLio
             this.deleteFolderToolStripMenuItem.Name = "deleteFolderToolStripMenuItem";
             this.deleteFolderToolStripMenuItem.Size = new System.Drawing.Size(165, 22);
             this.deleteFolderToolStripMenuItem.Text = "Delete All Folders";
+            this.deleteFolderToolStripMenuItem.Click += new System.EventHandler(this.deleteFolderToolStripMenuItem_Click);
             // 
             // extractAllFIlesToolStripMenuItem1
             // 

@@ -177,6 +177,16 @@ namespace SyriLio
 		    DeleteFolderNode(CurrentNode);
 	    }
 
+	    private void deleteFolderToolStripMenuItem_Click(object sender, EventArgs e)
+	    {
+		    TreeNode[] folderNodes = new TreeNode[CurrentNode.Nodes.Count];
+		    CurrentNode.Nodes.CopyTo(folderNodes, 0);
+		    foreach(TreeNode node in folderNodes)
+		    {
+			    DeleteFolderNode(node);
+		    }
+	    }
+
 	    private void DeleteFolderNode(TreeNode foldernode)
 	    {
 		    Folder folder=foldernode.Tag as Folder;

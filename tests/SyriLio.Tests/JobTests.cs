@@ -269,5 +269,18 @@ namespace SyriLio.Tests
             Assert.Equal(new Point(50, 60), next.Location);
             Assert.Equal(path, ((ScriptFile)((TreeView)next.Controls["tvScripts"]).Nodes[0].Tag).FileName);
         }
+
+        [Fact]
+        public void Job16_DeleteAllFoldersLeavesTheRestOfTheScript()
+        {
+            string path = Script("[Main]\nTitle=T\n\n[EncodedFolders]\nFolder\nOther\n\n[Folder]\n\n[Other]\n");
+            frmSyriLio frm;
+            TreeNode tn = Open(path, out frm);
+            frm.AddFileToFolder(tn.Nodes["folder"], Input("a.txt", Bytes("text a")), false);
+            frm.AddFileToFolder(tn.Nodes["other"], Input("c.txt", Bytes("text c")), false);
+            Menu(frm, "deleteFolderToolStripMenuItem_Click", tn);
+            Assert.Empty(Names(tn));
+            Assert.Equal("[Main]\nTitle=T\n\n[EncodedFolders]\n", Text(path));
+        }
     }
 }
