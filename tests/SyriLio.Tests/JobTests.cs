@@ -226,6 +226,16 @@ namespace SyriLio.Tests
         }
 
         [Fact]
+        public void Job12_DeleteLogoBeforeAnEmptyLastEncodedFolders()
+        {
+            string path = Script("[Main]\nTitle=T\n\n[AuthorEncoded]\nLogo=logo.bmp\nlogo.bmp=1,1\n\n" + Encoded("AuthorEncoded", "logo.bmp", Bmp(), true) + "\n[EncodedFolders]\n");
+            frmSyriLio frm;
+            TreeNode tn = Open(path, out frm);
+            Menu(frm, "deleteLogoToolStripMenuItem_Click", tn);
+            Assert.DoesNotMatch(@"\[AuthorEncoded\]|Logo=|\[EncodedFile-AuthorEncoded-", Text(path));
+        }
+
+        [Fact]
         public void Job13_ExtractLogo()
         {
             byte[] logo = Bmp();

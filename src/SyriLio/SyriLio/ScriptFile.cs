@@ -514,7 +514,7 @@ namespace SyriLio
                 do
                 {
                     s = mf.ReadLine();
-                    if (s.StartsWith("["))
+                    if (s == null || s.StartsWith("["))
                     {
                         break;
                     }
