@@ -214,25 +214,17 @@ namespace SyriLio.Tests
             Assert.DoesNotContain("logo.png", Text(path));
         }
 
-        [Fact]
-        public void Job12_DeleteLogo()
+        [Theory]
+        [InlineData("", "[Main]\nTitle=T\n\n")]
+        [InlineData("\n[EncodedFolders]\n", "[Main]\nTitle=T\n\n[EncodedFolders]\n")]
+        public void Job12_DeleteLogo(string after, string expected)
         {
-            string path = Script("[Main]\nTitle=T\n\n[AuthorEncoded]\nLogo=logo.bmp\nlogo.bmp=1,1\n\n" + Encoded("AuthorEncoded", "logo.bmp", Bmp(), true));
+            string path = Script("[Main]\nTitle=T\n\n[AuthorEncoded]\nLogo=logo.bmp\nlogo.bmp=1,1\n\n" + Encoded("AuthorEncoded", "logo.bmp", Bmp(), true) + after);
             frmSyriLio frm;
             TreeNode tn = Open(path, out frm);
             Menu(frm, "deleteLogoToolStripMenuItem_Click", tn);
-            Assert.Equal("[Main]\nTitle=T\n\n", Text(path));
+            Assert.Equal(expected, Text(path));
             Assert.NotEqual(3, tn.ImageIndex);
-        }
-
-        [Fact]
-        public void Job12_DeleteLogoBeforeAnEmptyLastEncodedFolders()
-        {
-            string path = Script("[Main]\nTitle=T\n\n[AuthorEncoded]\nLogo=logo.bmp\nlogo.bmp=1,1\n\n" + Encoded("AuthorEncoded", "logo.bmp", Bmp(), true) + "\n[EncodedFolders]\n");
-            frmSyriLio frm;
-            TreeNode tn = Open(path, out frm);
-            Menu(frm, "deleteLogoToolStripMenuItem_Click", tn);
-            Assert.DoesNotMatch(@"\[AuthorEncoded\]|Logo=|\[EncodedFile-AuthorEncoded-", Text(path));
         }
 
         [Fact]
