@@ -258,7 +258,7 @@ namespace SyriLio
 					(EFileAttributes.Normal),
 					IntPtr.Zero);
 
-				if (FileHandle == IntPtr.Zero)
+				if (FileHandle == IntPtr.Zero || FileHandle == new IntPtr(-1))
 					throw (new IOException("File open error, ret = "+Marshal.GetLastWin32Error()));
 
 
@@ -269,6 +269,8 @@ namespace SyriLio
 					0, 
 					0, 
 					null);
+				if (FileMapping == IntPtr.Zero)
+					throw (new IOException("File mapping error, ret = "+Marshal.GetLastWin32Error()));
 
 				FilePointer = MapViewOfFile(
 					this.FileMapping,
@@ -276,6 +278,8 @@ namespace SyriLio
 					0,
 					0,
 					0);
+				if (FilePointer == IntPtr.Zero)
+					throw (new IOException("File view error, ret = "+Marshal.GetLastWin32Error()));
 			
 				GetFileSizeEx(FileHandle, out FileSize);
 				OriginalSize = FileSize;
@@ -287,8 +291,14 @@ namespace SyriLio
 				if (*p == 0xFF && *(p+1) == 0xFE) 
 				{
 					IsUnicodeFile = true;
+					LinePointer = CurrentPointer = new IntPtr(p+2);	// the lines start after the byte order mark
 				}
 
+			}
+			catch
+			{
+				Dispose();
+				throw;
 			}
 			finally
 			{
@@ -552,6 +562,7 @@ namespace SyriLio
 					0);
 
 				GetFileSizeEx(FileHandle, out FileSize);
+				OriginalSize = FileSize;
 			}
 			finally
 			{
@@ -1442,9 +1453,12 @@ namespace SyriLio
 			Int64 LineOffset = FileSize;
 			Int64 OffsetPos = LinePointer.ToInt64() - FilePointer.ToInt64();
 			Int64 CopyLen = FileSize - OffsetPos;
+			Int64 CurrentPos = CurrentPointer.ToInt64() - FilePointer.ToInt64();
 
 			// set the memory block
 			SetMemorySize(lineb.Length);
+			LinePointer = new IntPtr(FilePointer.ToInt64() + OffsetPos);
+			CurrentPointer = new IntPtr(FilePointer.ToInt64() + CurrentPos);
 
 			// move the data in the end
 			// find the last byte

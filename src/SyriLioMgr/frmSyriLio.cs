@@ -459,6 +459,7 @@ namespace SyriLio
                         format == System.Drawing.Imaging.ImageFormat.Wmf.Guid ||
                         format == System.Drawing.Imaging.ImageFormat.Bmp.Guid)
                     return bmp;
+                bmp.Dispose();
             }
             catch (Exception)
             {

@@ -85,6 +85,12 @@ namespace SyriLio.Tests
             Assert.Null(frm.AddFolder(tn, "AuthorEncoded"));
             Assert.Equal(new[] { "Folder", "New" }, Names(tn));
             Assert.Equal("[Main]\nTitle=T\n\n[EncodedFolders]\nFolder\nNew\n\n[Folder]\n\n[New]\n", Text(path));
+
+            // a script that is empty, or gone since it was opened, is refused with an IOException
+            System.IO.File.WriteAllText(path, "");
+            Assert.Throws<IOException>(() => frm.AddFolder(tn, "Empty"));
+            System.IO.File.Delete(path);
+            Assert.StartsWith("File open error", Assert.Throws<IOException>(() => frm.AddFolder(tn, "Gone")).Message);
         }
 
         [Fact]
@@ -212,6 +218,13 @@ namespace SyriLio.Tests
             AddLogo(frm, tn, Input("logo.png", png.ToArray()));
             timer.Stop();
             Assert.DoesNotContain("logo.png", Text(path));
+
+            // an empty [AuthorEncoded] before other sections gets the logo's lines, which take the script past 64 KB
+            path = Script("[Main]\nDescription=" + new string('x', 65448) + "\n\n[AuthorEncoded]\n\n[EncodedFolders]\n");
+            tn = Open(path, out frm);
+            AddLogo(frm, tn, Input("logo.bmp", Bmp()));
+            Assert.Matches(@"^\[Main\]\nDescription=x+\n\n\[AuthorEncoded\]\nLogo=logo\.bmp\nlogo\.bmp=\d+,\d+\n\n\[EncodedFolders\]\n", Text(path));
+            Assert.Equal(3, Open(path, out frm).ImageIndex);
         }
 
         [Theory]

@@ -204,7 +204,7 @@ namespace SyriLio
                 }
                 sr.Close();
                 CurrentScriptNode.ExpandAll();
-                if (AuthorIndex != 0)
+                if (AuthorIndex >= 0)
                 {
                     CurrentScriptNode.ImageIndex = AuthorIndex;
                     CurrentScriptNode.SelectedImageIndex = AuthorIndex;
@@ -269,7 +269,7 @@ namespace SyriLio
         private void ProcessAuthorLine(TextReader infile, string line)
         {
             StringBuilder sb = new StringBuilder();
-            while ((line = infile.ReadLine()) != null)
+            while (infile.Peek() != '[' && (line = infile.ReadLine()) != null)
             {
                 if (!line.StartsWith("lines="))
                 {
@@ -309,7 +309,7 @@ namespace SyriLio
                     outFileStream.Write(Buffer, 0, Buffer.Length);
                 }
             }
-            Frm.Images.Images.Add(ImageFromStream(outFileStream));
+            Frm.Images.Images.Add(ImageFromStream(outFileStream) ?? Frm.Images.Images[CurrentScriptNode.ImageIndex]);
             AuthorIndex = Frm.Images.Images.Count - 1;
         }
 
@@ -392,8 +392,8 @@ namespace SyriLio
             AuthorFolder = null;
             AuthorNode = null;
             AuthorIndex = -1;
-            CurrentScriptNode.ImageIndex = 0;
-            CurrentScriptNode.SelectedImageIndex = AuthorIndex;
+            CurrentScriptNode.ImageIndex = 2;
+            CurrentScriptNode.SelectedImageIndex = CurrentScriptNode.ImageIndex;
         }
 
         public void ExtractAuthorIcon()
@@ -462,6 +462,11 @@ namespace SyriLio
         public void AddFile(string filename, TreeNode script, ContextMenuStrip ctx)
         {
             int brk = filename.IndexOf('=');
+            if (brk < 0)
+            {
+                // not a file entry - the line is skipped
+                return;
+            }
             string fname = filename.Substring(0, brk);
             string sizes = filename.Substring(brk + 1);
             brk = sizes.IndexOf(',');

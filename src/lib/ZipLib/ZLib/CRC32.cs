@@ -63,12 +63,15 @@ namespace ComponentAce.Compression.Libs.ZLib {
 				}
 				
 				BytesRead = DataStream.Read(RecBuffer, 0, (int)ByteCount);
+				if (BytesRead == 0) {
+					break; // the stream ended early
+				}
 				
 				for (i = 0; i < BytesRead; i++) {
 					oCRC = ((oCRC >> 8) & 0x00FFFFFF) ^ (TCRC32Table[(oCRC ^ (int)RecBuffer[i]) & 0xFF]);
 				} // For
 				
-				RestCount = RestCount - ByteCount; // Update the RestCount
+				RestCount = RestCount - BytesRead; // Update the RestCount
 				
 			} // While
 			
