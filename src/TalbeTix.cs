@@ -1321,6 +1321,10 @@ namespace SyriLio
 			
 			if (FileSize > OriginalSize)
 			{
+				// save the offset
+				long FileOffset = LinePointer.ToInt64() - FilePointer.ToInt64();
+				long LineOffset = CurrentPointer.ToInt64() - FilePointer.ToInt64();
+
 				if (FilePointer != IntPtr.Zero)
 				{
 					UnmapViewOfFile(FilePointer);
@@ -1367,6 +1371,10 @@ namespace SyriLio
 
 				OriginalSize = FileSize;
 				EOFUpdated = false;
+
+				// update the position
+				LinePointer = new IntPtr(FilePointer.ToInt64() + FileOffset);
+				CurrentPointer = new IntPtr(FilePointer.ToInt64() + LineOffset);
 			} // if (FileSize > OriginalSize)
 		} // private void SetMemorySize(Int64 addsize)
 
@@ -1453,12 +1461,9 @@ namespace SyriLio
 			Int64 LineOffset = FileSize;
 			Int64 OffsetPos = LinePointer.ToInt64() - FilePointer.ToInt64();
 			Int64 CopyLen = FileSize - OffsetPos;
-			Int64 CurrentPos = CurrentPointer.ToInt64() - FilePointer.ToInt64();
 
 			// set the memory block
 			SetMemorySize(lineb.Length);
-			LinePointer = new IntPtr(FilePointer.ToInt64() + OffsetPos);
-			CurrentPointer = new IntPtr(FilePointer.ToInt64() + CurrentPos);
 
 			// move the data in the end
 			// find the last byte
