@@ -158,7 +158,7 @@ namespace SyriLio.Tests
             frmSyriLio frm;
             TreeNode tn = TwoFolders(out frm);
             string path = ((ScriptFile)tn.Tag).FileName;
-            Menu(frm, "extrToolStripMenuItem_Click", tn.Nodes["folder"]);
+            Menu(frm, "deleteFolderToolStripMenuItem_Click", tn.Nodes["folder"]);
             Assert.Equal(new[] { "Other" }, Names(tn));
             Assert.Matches(@"^\[EncodedFolders\]\nOther\n\n\[Other\]\nc\.txt=\d+,\d+\n\n\[EncodedFile-Other-c\.txt\]\nlines=0\n0=\S+\n$", Text(path));
 
@@ -166,7 +166,7 @@ namespace SyriLio.Tests
             path = Script("[InterfaceEncoded]\n");
             tn = Open(path, out frm);
             frm.AddFileToFolder(tn.Nodes["interfaceencoded"], Input("i.txt", Bytes("i")), false);
-            Menu(frm, "extrToolStripMenuItem_Click", tn.Nodes["interfaceencoded"]);
+            Menu(frm, "deleteFolderToolStripMenuItem_Click", tn.Nodes["interfaceencoded"]);
             Assert.Empty(Names(tn));
             Assert.Equal("[InterfaceEncoded]\n", Text(path));
         }
@@ -293,7 +293,7 @@ namespace SyriLio.Tests
             TreeNode tn = Open(path, out frm);
             frm.AddFileToFolder(tn.Nodes["folder"], Input("a.txt", Bytes("text a")), false);
             frm.AddFileToFolder(tn.Nodes["other"], Input("c.txt", Bytes("text c")), false);
-            Menu(frm, "deleteFolderToolStripMenuItem_Click", tn);
+            Menu(frm, "deleteAllFoldersToolStripMenuItem_Click", tn);
             Assert.Empty(Names(tn));
             Assert.Equal("[Main]\nTitle=T\n\n[EncodedFolders]\n", Text(path));
         }

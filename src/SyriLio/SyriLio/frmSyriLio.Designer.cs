@@ -25,14 +25,14 @@ namespace SyriLio
             this.tvScripts = new System.Windows.Forms.TreeView();
             this.ctxScript = new System.Windows.Forms.ContextMenuStrip(this.components);
             this.addFolderToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.deleteFolderToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.deleteAllFoldersToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.extractAllFIlesToolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
             this.removeScriptToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.addLogoToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.deleteLogoToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.ctxFolder = new System.Windows.Forms.ContextMenuStrip(this.components);
             this.addFileToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.extrToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.deleteFolderToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.extractAllFilesToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.ctxFile = new System.Windows.Forms.ContextMenuStrip(this.components);
             this.extractFileToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -101,7 +101,7 @@ namespace SyriLio
             // 
             this.ctxScript.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.addFolderToolStripMenuItem,
-            this.deleteFolderToolStripMenuItem,
+            this.deleteAllFoldersToolStripMenuItem,
             this.extractAllFIlesToolStripMenuItem1,
             this.removeScriptToolStripMenuItem,
             this.addLogoToolStripMenuItem,
@@ -117,12 +117,12 @@ namespace SyriLio
             this.addFolderToolStripMenuItem.Text = "Add Folder";
             this.addFolderToolStripMenuItem.Click += new System.EventHandler(this.addFolderToolStripMenuItem_Click);
             // 
-            // deleteFolderToolStripMenuItem
+            // deleteAllFoldersToolStripMenuItem
             // 
-            this.deleteFolderToolStripMenuItem.Name = "deleteFolderToolStripMenuItem";
-            this.deleteFolderToolStripMenuItem.Size = new System.Drawing.Size(165, 22);
-            this.deleteFolderToolStripMenuItem.Text = "Delete All Folders";
-            this.deleteFolderToolStripMenuItem.Click += new System.EventHandler(this.deleteFolderToolStripMenuItem_Click);
+            this.deleteAllFoldersToolStripMenuItem.Name = "deleteAllFoldersToolStripMenuItem";
+            this.deleteAllFoldersToolStripMenuItem.Size = new System.Drawing.Size(165, 22);
+            this.deleteAllFoldersToolStripMenuItem.Text = "Delete All Folders";
+            this.deleteAllFoldersToolStripMenuItem.Click += new System.EventHandler(this.deleteAllFoldersToolStripMenuItem_Click);
             // 
             // extractAllFIlesToolStripMenuItem1
             // 
@@ -156,7 +156,7 @@ namespace SyriLio
             // 
             this.ctxFolder.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.addFileToolStripMenuItem,
-            this.extrToolStripMenuItem,
+            this.deleteFolderToolStripMenuItem,
             this.extractAllFilesToolStripMenuItem});
             this.ctxFolder.Name = "ctxFolder";
             this.ctxFolder.Size = new System.Drawing.Size(153, 70);
@@ -168,12 +168,12 @@ namespace SyriLio
             this.addFileToolStripMenuItem.Text = "Add File";
             this.addFileToolStripMenuItem.Click += new System.EventHandler(this.addFileToolStripMenuItem_Click);
             // 
-            // extrToolStripMenuItem
+            // deleteFolderToolStripMenuItem
             // 
-            this.extrToolStripMenuItem.Name = "extrToolStripMenuItem";
-            this.extrToolStripMenuItem.Size = new System.Drawing.Size(152, 22);
-            this.extrToolStripMenuItem.Text = "Delete Folder";
-            this.extrToolStripMenuItem.Click += new System.EventHandler(this.extrToolStripMenuItem_Click);
+            this.deleteFolderToolStripMenuItem.Name = "deleteFolderToolStripMenuItem";
+            this.deleteFolderToolStripMenuItem.Size = new System.Drawing.Size(152, 22);
+            this.deleteFolderToolStripMenuItem.Text = "Delete Folder";
+            this.deleteFolderToolStripMenuItem.Click += new System.EventHandler(this.deleteFolderToolStripMenuItem_Click);
             // 
             // extractAllFilesToolStripMenuItem
             // 
@@ -257,10 +257,10 @@ namespace SyriLio
         private System.Windows.Forms.TreeView tvScripts;
         private System.Windows.Forms.ContextMenuStrip ctxScript;
         private System.Windows.Forms.ToolStripMenuItem addFolderToolStripMenuItem;
-        private System.Windows.Forms.ToolStripMenuItem deleteFolderToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem deleteAllFoldersToolStripMenuItem;
         private System.Windows.Forms.ContextMenuStrip ctxFolder;
         private System.Windows.Forms.ToolStripMenuItem addFileToolStripMenuItem;
-        private System.Windows.Forms.ToolStripMenuItem extrToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem deleteFolderToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem extractAllFilesToolStripMenuItem;
         private System.Windows.Forms.ContextMenuStrip ctxFile;
         private System.Windows.Forms.ToolStripMenuItem extractAllFIlesToolStripMenuItem1;

@@ -172,12 +172,12 @@ namespace SyriLio
             filenode.Parent.Nodes.Remove(filenode);
         }
 
-	    private void extrToolStripMenuItem_Click(object sender, EventArgs e)
+	    private void deleteFolderToolStripMenuItem_Click(object sender, EventArgs e)
 	    {
 		    DeleteFolderNode(CurrentNode);
 	    }
 
-	    private void deleteFolderToolStripMenuItem_Click(object sender, EventArgs e)
+	    private void deleteAllFoldersToolStripMenuItem_Click(object sender, EventArgs e)
 	    {
 		    TreeNode[] folderNodes = new TreeNode[CurrentNode.Nodes.Count];
 		    CurrentNode.Nodes.CopyTo(folderNodes, 0);
