@@ -42,7 +42,7 @@ namespace ComponentAce.Compression.Libs.ZLib {
 			const int BufSize = 10240; // 10240 B = 10 KB
 			
 			
-			byte[] RecBuffer = new byte[10240];
+			byte[] RecBuffer = new byte[BufSize];
 			
 			long OriginalPosition = DataStream.Position; // Store the original pos
 			
@@ -68,7 +68,7 @@ namespace ComponentAce.Compression.Libs.ZLib {
 				}
 				
 				for (i = 0; i < BytesRead; i++) {
-					oCRC = ((oCRC >> 8) & 0x00FFFFFF) ^ (TCRC32Table[(oCRC ^ (int)RecBuffer[i]) & 0xFF]);
+					oCRC = ((oCRC >> 8) & 0x00FFFFFF) ^ (TCRC32Table[(oCRC ^ RecBuffer[i]) & 0xFF]);
 				} // For
 				
 				RestCount = RestCount - BytesRead; // Update the RestCount

@@ -705,7 +705,6 @@ namespace SyriLio
 				byte *p = (byte *)LinePointer.ToPointer();
 				byte *p1 = (byte *)LinePointer.ToPointer();
 				byte *eofp = (byte *)FilePointer.ToPointer() + FileSize;
-				byte *p2;
 				int i;
 
 				if (p == eofp)
@@ -867,7 +866,6 @@ namespace SyriLio
 				char *p = (char *)LinePointer.ToPointer();
 				char *p1 = (char *)LinePointer.ToPointer();
 				char *eofp = (char *)((byte *)FilePointer.ToPointer() + FileSize/2*2);
-				char *p2;
 				char *kp = (char *)ip;
 				char *lp = (char *)jp;
 				int i;
@@ -1056,7 +1054,6 @@ namespace SyriLio
 				byte *p = (byte *)LinePointer.ToPointer();
 				byte *p1 = (byte *)LinePointer.ToPointer();
 				byte *eofp = (byte *)FilePointer.ToPointer() + FileSize;
-				byte *p2;
 				byte *p3;
 				int i;
 
@@ -1233,7 +1230,7 @@ namespace SyriLio
 				char *p = (char *)LinePointer.ToPointer();
 				char *p1 = (char *)LinePointer.ToPointer();
 				char *eofp = (char *)((byte *)FilePointer.ToPointer() + FileSize/2*2);
-				char *p2, p3;
+				char *p3;
 				char *kp = (char *)ip;
 				char *lp = (char *)jp;
 				int i;

@@ -90,17 +90,15 @@ namespace SyriLio
             {
                 string s;
                 SectionState State = SectionState.Idle;
-                int Count = 0;
 
                 while ((s = sr.ReadLine()) != null)
                 {
-                    Count++;
                     s = s.Trim();
                     if (s.Length == 0)
                     {
                         /** skip empty lines **/
                     }
-                    else if (s.StartsWith("[") && s.EndsWith(("]")))
+                    else if (s.StartsWith("[") && s.EndsWith("]"))
                     {
                         /** this must be a new section **/
                         string section = s.Substring(1, s.Length - 2);
@@ -239,21 +237,17 @@ namespace SyriLio
         
         private Image ImageFromStream(Stream outFileStream)
         {
-            Image retImage;
             try
             {
                 outFileStream.Position = 0;
-                retImage = Image.FromStream(outFileStream);
-                return retImage;
+                return Image.FromStream(outFileStream);
             }
             catch (Exception) { }
 
-            Icon retIcon;
             try
             {
                 outFileStream.Position = 0;
-                retIcon = new Icon(outFileStream);
-                return retIcon.ToBitmap();
+                return new Icon(outFileStream).ToBitmap();
             }
             catch (Exception) { }
 
@@ -478,8 +472,8 @@ namespace SyriLio
             }
             else
             {
-                f.CompressSize = f.CompressSize = ConvertSize(sizes.Substring(0, brk));
-                f.ScriptSize = f.ScriptSize = ConvertSize(sizes.Substring(brk + 1));
+                f.CompressSize = ConvertSize(sizes.Substring(0, brk));
+                f.ScriptSize = ConvertSize(sizes.Substring(brk + 1));
             }
             TreeNode newNode = new TreeNode(fname);
             newNode.Name = fname.ToLower();
@@ -929,29 +923,23 @@ namespace SyriLio
                         int linelen = 4 * 3 * 16;
                         using (StreamWriter outfile = new StreamWriter(ScriptFile, true, System.Text.Encoding.ASCII))
                         {
-                            try
+                            outfile.WriteLine();
+                            outfile.WriteLine(EncodedFile(FolderName));
+                            outfile.WriteLine("lines=" + ((msZipBuffer.Length + linelen - 1) / linelen - 1));
+                            int offset = 0;
+                            int line = 0;
+                            while (offset < msZipBuffer.Length)
                             {
-                                outfile.WriteLine();
-                                outfile.WriteLine(EncodedFile(FolderName));
-                                outfile.WriteLine("lines=" + ((msZipBuffer.Length + linelen - 1) / linelen - 1));
-                                int offset = 0;
-                                int line = 0;
-                                while (offset < msZipBuffer.Length)
+                                int len = linelen;
+                                Int64 rem = msZipBuffer.Length - offset;
+                                if (rem < linelen)
                                 {
-                                    int len = linelen;
-                                    Int64 rem = msZipBuffer.Length - offset;
-                                    if (rem < linelen)
-                                    {
-                                        len = (int)rem;
-                                    }
-                                    string base64o = Convert.ToBase64String(Buffer, offset, len, Base64FormattingOptions.None);
-                                    outfile.WriteLine(line.ToString() + "=" + base64o);
-                                    offset += linelen;
-                                    line++;
+                                    len = (int)rem;
                                 }
-                            }
-                            finally
-                            {
+                                string base64o = Convert.ToBase64String(Buffer, offset, len, Base64FormattingOptions.None);
+                                outfile.WriteLine(line.ToString() + "=" + base64o);
+                                offset += linelen;
+                                line++;
                             }
                         }
                     }

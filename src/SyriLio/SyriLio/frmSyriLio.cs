@@ -190,7 +190,7 @@ namespace SyriLio
 	    private void DeleteFolderNode(TreeNode foldernode)
 	    {
 		    Folder folder=foldernode.Tag as Folder;
-		    ScriptFile sf = (foldernode.Parent.Tag as ScriptFile);
+		    ScriptFile sf = foldernode.Parent.Tag as ScriptFile;
 
             // Remove the files first
 		    TreeNode[] fileNodes = new TreeNode[foldernode.Nodes.Count];
@@ -200,7 +200,7 @@ namespace SyriLio
 			    DeleteFileNode(node);
 		    }
 
-		    if(string.Compare(foldernode.Name,"InterfaceEncoded", true)!=0)
+		    if(string.Compare(foldernode.Name,ScriptFile.InterfaceEncoded, true)!=0)
 		    {
 			    folder.DeleteFolder(sf.FileName);
 			    sf.EncodedFolderCount--;
@@ -217,7 +217,7 @@ namespace SyriLio
 
         public TreeNode AddFolder(TreeNode CurrentNode, string FolderName)
         {
-	        if(string.Compare(FolderName,"AuthorEncoded",true)==0)
+	        if(string.Compare(FolderName,ScriptFile.AuthorEncoded,true)==0)
 		        return null;
 
             TreeNode[] existingNodes = CurrentNode.Nodes.Find(FolderName.ToLower(), false);
@@ -230,7 +230,7 @@ namespace SyriLio
             TreeNode node = sf.AddFolder(FolderName);
             Folder folder = node.Tag as Folder;
             CurrentNode.ExpandAll();
-		    if(string.Compare(FolderName,"InterfaceEncoded", true)!=0)
+		    if(string.Compare(FolderName,ScriptFile.InterfaceEncoded, true)!=0)
 		    {
 			    folder.CreateFolder(sf.FileName, sf.EncodedFolderCount);
 			    sf.EncodedFolderCount++;
