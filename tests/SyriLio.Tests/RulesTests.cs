@@ -5,7 +5,7 @@ using Xunit;
 namespace SyriLio.Tests
 {
     /// <summary>
-    /// The rules that the jobs rest on: MemoryFile's ways of cutting and adding lines, and what extraction writes
+    /// The rules that the program's work rests on: MemoryFile's ways of cutting and adding lines, and what extraction writes
     /// </summary>
     public class RulesTests : ScriptTest
     {

@@ -10,9 +10,9 @@ using Xunit;
 namespace SyriLio.Tests
 {
     /// <summary>
-    /// One test a job of shared/DESIGN.md, through the form as its menus and the start join the classes
+    /// One test for each thing the program does, through the form as its menus and the start join the classes
     /// </summary>
-    public class JobTests : ScriptTest
+    public class FormTests : ScriptTest
     {
         static string[] Names(TreeNode node)
         {
@@ -48,7 +48,7 @@ namespace SyriLio.Tests
         }
 
         [Fact]
-        public void Job01_StartReopensTheRememberedScriptsInTheSavedSize()
+        public void StartReopensTheRememberedScriptsInTheSavedSize()
         {
             Properties.Settings.Default.ScriptFiles = new StringCollection { Script("[EncodedFolders]\nFolder\n\n[Folder]\na.txt=10,16\n") };
             Properties.Settings.Default.Size = new Size(900, 600);
@@ -63,7 +63,7 @@ namespace SyriLio.Tests
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
-        public void Job02_OpenListsFoldersFilesAndTheLogo(bool compressed)
+        public void OpenListsFoldersFilesAndTheLogo(bool compressed)
         {
             frmSyriLio frm;
             TreeNode tn = Open(LogoScript(Bmp(), compressed), out frm);
@@ -75,7 +75,7 @@ namespace SyriLio.Tests
         }
 
         [Fact]
-        public void Job03_AddFolderListsItAndAddsItsSection()
+        public void AddFolderListsItAndAddsItsSection()
         {
             string path = Script("[Main]\nTitle=T\n\n[EncodedFolders]\nFolder\n\n[Folder]\n");
             frmSyriLio frm;
@@ -94,7 +94,7 @@ namespace SyriLio.Tests
         }
 
         [Fact]
-        public void Job04_AddFileEncodesItAndReplacesOneOfTheSameName()
+        public void AddFileEncodesItAndReplacesOneOfTheSameName()
         {
             string path = Script("[EncodedFolders]\nFolder\n\n[Folder]\n");
             frmSyriLio frm;
@@ -108,7 +108,7 @@ namespace SyriLio.Tests
         }
 
         [Fact]
-        public void Job05_ExtractFileWritesItByteForByte()
+        public void ExtractFileWritesItByteForByte()
         {
             var data = new byte[5000];
             new System.Random(5).NextBytes(data);
@@ -120,7 +120,7 @@ namespace SyriLio.Tests
         }
 
         [Fact]
-        public void Job06_ExtractAllFilesOfAFolder()
+        public void ExtractAllFilesOfAFolder()
         {
             frmSyriLio frm;
             TreeNode tn = TwoFolders(out frm);
@@ -131,7 +131,7 @@ namespace SyriLio.Tests
         }
 
         [Fact]
-        public void Job07_ExtractAllFilesOfAScript()
+        public void ExtractAllFilesOfAScript()
         {
             frmSyriLio frm;
             TreeNode tn = TwoFolders(out frm);
@@ -142,7 +142,7 @@ namespace SyriLio.Tests
         }
 
         [Fact]
-        public void Job08_DeleteFileTakesItsLineAndSectionOut()
+        public void DeleteFileTakesItsLineAndSectionOut()
         {
             frmSyriLio frm;
             TreeNode tn = TwoFolders(out frm);
@@ -153,7 +153,7 @@ namespace SyriLio.Tests
         }
 
         [Fact]
-        public void Job09_DeleteFolderTakesItsFilesLineAndSectionOut()
+        public void DeleteFolderTakesItsFilesLineAndSectionOut()
         {
             frmSyriLio frm;
             TreeNode tn = TwoFolders(out frm);
@@ -172,7 +172,7 @@ namespace SyriLio.Tests
         }
 
         [Fact]
-        public void Job10_RemoveScriptTakesItOutOfTheTreeOnly()
+        public void RemoveScriptTakesItOutOfTheTreeOnly()
         {
             frmSyriLio frm;
             TreeNode tn = TwoFolders(out frm);
@@ -197,7 +197,7 @@ namespace SyriLio.Tests
         }
 
         [Fact]
-        public void Job11_AddLogoReplacesTheLogoAndRefusesOtherImages()
+        public void AddLogoReplacesTheLogoAndRefusesOtherImages()
         {
             string path = Script("[EncodedFolders]\nFolder\n\n[Folder]\n");
             frmSyriLio frm;
@@ -230,7 +230,7 @@ namespace SyriLio.Tests
         [Theory]
         [InlineData("", "[Main]\nTitle=T\n\n")]
         [InlineData("\n[EncodedFolders]\n", "[Main]\nTitle=T\n\n[EncodedFolders]\n")]
-        public void Job12_DeleteLogo(string after, string expected)
+        public void DeleteLogo(string after, string expected)
         {
             string path = Script("[Main]\nTitle=T\n\n[AuthorEncoded]\nLogo=logo.bmp\nlogo.bmp=1,1\n\n" + Encoded("AuthorEncoded", "logo.bmp", Bmp(), true) + after);
             frmSyriLio frm;
@@ -241,7 +241,7 @@ namespace SyriLio.Tests
         }
 
         [Fact]
-        public void Job13_ExtractLogo()
+        public void ExtractLogo()
         {
             byte[] logo = Bmp();
             frmSyriLio frm;
@@ -251,7 +251,7 @@ namespace SyriLio.Tests
         }
 
         [Fact]
-        public void Job14_CommandLineAddsTheFileToTheFolderAndExits()
+        public void CommandLineAddsTheFileToTheFolderAndExits()
         {
             string path = Script("[Main]\nTitle=T\n");
             string file = Input("a.txt", Bytes("from the command line"));
@@ -269,7 +269,7 @@ namespace SyriLio.Tests
         }
 
         [Fact]
-        public void Job15_ClosingSavesTheSizeLocationAndScriptsForTheNextStart()
+        public void ClosingSavesTheSizeLocationAndScriptsForTheNextStart()
         {
             string path = Script("[EncodedFolders]\nFolder\n\n[Folder]\n");
             frmSyriLio frm;
@@ -286,7 +286,7 @@ namespace SyriLio.Tests
         }
 
         [Fact]
-        public void Job16_DeleteAllFoldersLeavesTheRestOfTheScript()
+        public void DeleteAllFoldersLeavesTheRestOfTheScript()
         {
             string path = Script("[Main]\nTitle=T\n\n[EncodedFolders]\nFolder\nOther\n\n[Folder]\n\n[Other]\n");
             frmSyriLio frm;
